@@ -1,0 +1,30 @@
+namespace IAStorCommon;
+
+using System.Diagnostics.CodeAnalysis;
+
+/// <summary>
+/// Severity levels for IAStor events.
+/// </summary>
+[ExcludeFromCodeCoverage]
+public enum EventSeverity
+{
+    /// <summary>
+    /// No event has occurred.
+    /// </summary>
+    None = 0,
+
+    /// <summary>
+    /// Information.
+    /// </summary>
+    Information,
+
+    /// <summary>
+    /// Warning.
+    /// </summary>
+    Warning,
+
+    /// <summary>
+    /// Error.
+    /// </summary>
+    Error,
+}
