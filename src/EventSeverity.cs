@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 /// <summary>
 /// Severity levels for IAStor events.
 /// </summary>
-[ExcludeFromCodeCoverage]
 public enum EventSeverity
 {
     /// <summary>

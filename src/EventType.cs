@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 /// <summary>
 /// Defines system event types.
 /// </summary>
-[ExcludeFromCodeCoverage]
 public enum EventType
 {
     /// <summary>

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using SSI_Managed;
+using Array = SSI_Managed.Array;
+using Guid = SSI_Managed.Guid;
 
 namespace IAStorCommon
 {
@@ -48,10 +50,10 @@ namespace IAStorCommon
 
         public static IEnumerable<VmdController> GetVmdControllers(this StorageManagementBase management)
         {
-            // Every controller of Intel type is cast to VmdController when enumerated, so each
-            // such controller must be a VmdController or enumeration throws.
+            // Only the VMD controllers are kept, and each of them is a VmdController, so the cast
+            // holds.
             return management.Controllers.Values.Where(
-                    controller => controller.Type == ssi_controller_type.ssi_controller_type_intel)
+                    controller => controller.Type == ssi_controller_type.ssi_controller_type_vmd)
                 .Select(controller => (VmdController)controller);
         }
 

@@ -1,4 +1,3 @@
-using Components.Diagnostics.CommunicationPipeline.TraceMonitor;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -9,9 +9,8 @@ using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using CommunicationPipeline;
 using IAStorCommon.DataConverters;
-using L10N;
+using CultureSupport = L10N.CultureSupport;
 using SSI_Managed;
 using Guid = SSI_Managed.Guid;
 

@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 /// <summary>
 /// The IASIW system state.
 /// </summary>
-[ExcludeFromCodeCoverage]
 public enum SystemState
 {
     /// <summary>

@@ -1,4 +1,4 @@
-using Components.SupportedHardware;
+using static Components.SupportedHardware;
 using L10N.CultureSupport;
 using SSI_Managed;
 using System.Globalization;

@@ -1,4 +1,4 @@
-using Components.SupportedHardware;
+using static Components.SupportedHardware;
 using L10N.CultureSupport;
 using SSI_Managed;
 using System.Globalization;
@@ -230,10 +230,10 @@ namespace IAStorCommon.DataConverters
         {
             culture ??= CultureInfo.CurrentCulture;
 
-            // Online drives show the resource placeholder text instead of the host and port
-            // numbers. Drives in any other status show the real SCSI host and port, chosen by the
-            // same type rule as GetDrivePortNumber.
-            return drive.Status == ssi_drive_status.ssi_drive_status_online
+            // Drives that are not online show the resource placeholder text instead of the host and
+            // port numbers. Online drives show the real SCSI host and port, chosen by the same type
+            // rule as GetDrivePortNumber.
+            return drive.Status != ssi_drive_status.ssi_drive_status_online
                 ? string.Format(culture, ResourceManagerUI.GetString("U_8_0_178", culture),
                                 controllerFriendlyName,
                                 ResourceManagerUI.GetString("UT_1_0_58", culture),

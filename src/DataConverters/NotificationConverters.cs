@@ -1,4 +1,4 @@
-using L10N.IAStorUI;
+using static L10N.IAStorUI;
 using System.Globalization;
 
 namespace IAStorCommon.DataConverters

@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 /// <summary>
 /// An interface for binding SSI_Managed.Controller instances to.
 /// </summary>
-[ExcludeFromCodeCoverage]
 public interface IControllerViewModel
 {
     /// <summary>

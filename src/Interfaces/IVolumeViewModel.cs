@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 /// <summary>
 /// An interface for exposing the view model used to bind SSI_Managed.Volume Volume instances to.
 /// </summary>
-[ExcludeFromCodeCoverage]
 public interface IVolumeViewModel
 {
     /// <summary>
