@@ -292,7 +292,7 @@ namespace IAStorCommon
                     xmlDocument.Save(filePath);
                 }
             }
-            catch (Exception ex) when (ex is InvalidOperationException || ex is ArgumentException || ex is XmlException)
+            catch (Exception ex) when (ex is InvalidOperationException || ex is ArgumentException || ex is XmlException || ex is IOException || ex is UnauthorizedAccessException)
             {
                 NotificationsMutex.ReleaseMutex();
                 return false;

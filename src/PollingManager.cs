@@ -36,25 +36,17 @@ namespace IAStorCommon
             // ends in a faulted or canceled task.
             pollingTask = Task.Run(async () =>
             {
-                try
+                while (true)
                 {
-                    while (true)
-                    {
-                        cancellationTokenSource.Token.ThrowIfCancellationRequested();
+                    cancellationTokenSource.Token.ThrowIfCancellationRequested();
 
-                        await handler(cancellationTokenSource.Token).ConfigureAwait(false);
+                    await handler(cancellationTokenSource.Token).ConfigureAwait(false);
 
-                        // Checking again after the handler lets a cancellation raised during the
-                        // run skip the delay.
-                        cancellationTokenSource.Token.ThrowIfCancellationRequested();
+                    // Checking again after the handler lets a cancellation raised during the
+                    // run skip the delay.
+                    cancellationTokenSource.Token.ThrowIfCancellationRequested();
 
-                        await Task.Delay(interval, cancellationTokenSource.Token).ConfigureAwait(false);
-                    }
-                }
-                finally
-                {
-                    // The loop disposes the token source itself whenever it ends, for any reason.
-                    cancellationTokenSource.Dispose();
+                    await Task.Delay(interval, cancellationTokenSource.Token).ConfigureAwait(false);
                 }
             }, cancellationTokenSource.Token);
 
@@ -87,6 +79,9 @@ namespace IAStorCommon
             if (disposing)
             {
                 Stop();
+                // The token source is disposed here, not by the loop, so Stop can still cancel it
+                // after the loop has ended.
+                cancellationTokenSource.Dispose();
             }
 
             isDisposed = true;

@@ -209,7 +209,8 @@ namespace IAStorCommon
 
         public override int GetHashCode()
         {
-            return HashCode.Combine(Id, Data, (int) Severity, TimeOccurred, (int) Type);
+            // Data is hashed by its contents, as Equals compares it.
+            return HashCode.Combine(Id, string.Join("\n", Data), (int) Severity, TimeOccurred, (int) Type);
         }
 
         public string GetMessage(CultureInfo cultureInfo)
@@ -364,10 +365,11 @@ namespace IAStorCommon
 
             while (reader.Read())
             {
-                // The closing StorageEvent tag ends the read, and the reader is left on it for the
-                // caller.
+                // The closing StorageEvent tag ends the read, and the reader is moved past it, as
+                // the serializer of an enclosing object expects.
                 if (reader.LocalName == nameof(StorageEvent) && reader.NodeType == XmlNodeType.EndElement)
                 {
+                    reader.ReadEndElement();
                     return;
                 }
 
@@ -431,6 +433,12 @@ namespace IAStorCommon
                 }
 
                 _ = reader.MoveToContent();
+
+                // An empty Data element has no closing tag to stop the loop below.
+                if (reader.IsEmptyElement)
+                {
+                    continue;
+                }
 
                 // Reads each Value child until the closing Data tag. The Read before the add moves
                 // onto the text node whose Value is stored. Entries are appended, so the list

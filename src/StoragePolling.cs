@@ -289,8 +289,10 @@ public class StoragePolling : IDisposable
                 var ev = StorageEvent.CreateVolumeMigrationCompleteEvent(volume);
                 OnNewStorageEvent(ev);
             }
-
-            OnNewStorageEvent(StorageEvent.Empty);
+            else
+            {
+                OnNewStorageEvent(StorageEvent.Empty);
+            }
         }
     }
 
@@ -414,7 +416,7 @@ public class StoragePolling : IDisposable
             // reports failure, the refreshed data is not applied in this poll.
             if (results.Any(success => !success))
             {
-                management.GetIoSemaphore().Release(); //something went wrong, release the semaphore.
+                // Something went wrong; the finally block releases the semaphore.
             }
             else
             {

@@ -53,16 +53,14 @@ namespace IAStorCommon
                 collections[0].Insert(0, ResourceManagerUI.GetString("UT_1_0_30", currentCulture) + "\n\n");
             }
 
-            // Each section is built with AppendLine, so its last character is a newline. Dropping
-            // one character trims it so callers can join sections without a doubled break. Empty
-            // sections, such as hardware when there are no controllers, are left alone.
+            // Each section is built with AppendLine, so it ends with a newline. Dropping it lets
+            // callers join sections without a doubled break. Empty sections, such as hardware when
+            // there are no controllers, are left alone.
             foreach (StringBuilder collection in collections)
             {
                 if (collection.Length > 0)
                 {
-                    // This removes a single character only. On a platform whose newline is two
-                    // characters, the carriage return of "\r\n" would remain.
-                    collection.Remove(collection.Length - 1, 1);
+                    collection.Remove(collection.Length - Environment.NewLine.Length, Environment.NewLine.Length);
                 }
             }
             return collections;
@@ -102,9 +100,10 @@ namespace IAStorCommon
             IEnumerable<CimInstance> queryInstances;
             try
             {
-                // The synchronous CIM query is moved off the caller's thread. A failing query
-                // becomes a single error line in the section instead of failing the whole report.
-                queryInstances = await Task.Run(() => session.QueryInstances(namespaceName, queryDialect, queryExpression));
+                // The synchronous CIM query is moved off the caller's thread and read in full there,
+                // as it runs only when enumerated. A failing query becomes a single error line in
+                // the section instead of failing the whole report.
+                queryInstances = await Task.Run(() => session.QueryInstances(namespaceName, queryDialect, queryExpression).ToList());
             }
             catch (Exception ex)
             {

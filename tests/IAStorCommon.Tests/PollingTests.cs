@@ -22,6 +22,16 @@ public class PollingTests
         Assert.True(runsAtStop > 1);
         Assert.Equal(runsAtStop, Volatile.Read(ref runs));
         await Assert.ThrowsAnyAsync<OperationCanceledException>(() => polling);
+        manager.Dispose();
+    }
+
+    [Fact]
+    public async Task PollingManagerEndedByAHandlerFaultStillDisposes()
+    {
+        var manager = new PollingManager(_ => throw new InvalidOperationException(), TimeSpan.FromMilliseconds(10));
+
+        await Assert.ThrowsAsync<InvalidOperationException>(manager.StartAsync);
+        manager.Dispose();
     }
 
     [Fact]

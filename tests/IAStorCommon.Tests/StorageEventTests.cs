@@ -27,8 +27,15 @@ public class StorageEventTests
         var read = (StorageEvent)serializer.Deserialize(new StringReader(xml.ToString()));
 
         Assert.Equal(failed, read);
+        Assert.Single(new HashSet<StorageEvent> { failed, read });
         Assert.False(read.IsEmpty);
         Assert.True(new StorageEvent().IsEmpty);
+
+        var listSerializer = new XmlSerializer(typeof(List<StorageEvent>));
+        List<StorageEvent> events = [new StorageEvent(EventSeverity.Information, EventType.StartedEventManager, default), failed];
+        xml = new StringWriter();
+        listSerializer.Serialize(xml, events);
+        Assert.Equal(events, (List<StorageEvent>)listSerializer.Deserialize(new StringReader(xml.ToString())));
     }
 
     [Fact]
