@@ -414,11 +414,7 @@ public class StoragePolling : IDisposable
 
             // Storage data is synchronized only when every target reports success. If any target
             // reports failure, the refreshed data is not applied in this poll.
-            if (results.Any(success => !success))
-            {
-                // Something went wrong; the finally block releases the semaphore.
-            }
-            else
+            if (results.All(success => success))
             {
                 SynchronizeStorageData();
                 // A cancellation here is seen only after synchronization has already raised its
