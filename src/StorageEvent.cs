@@ -485,7 +485,7 @@ namespace IAStorCommon
             // "D" writes the enum as digits so GetMessage can turn it back into a byte. Each value
             // must fit in a byte for the message to be built.
             return new StorageEvent(severity, eventType, drive.Id,
-                                    ((ssi_drive_type) drive.Type).ToString("D"),
+                                    drive.Type.ToString("D"),
                                     drive.ScsiAddress.Host.ToString(),
                                     DriveConverters.GetDrivePortNumber(drive).ToString());
         }
@@ -495,8 +495,8 @@ namespace IAStorCommon
             // Data layout: [0] drive type, [1] drive usage, both written as digits. The two-entry
             // branch of GetMessage reads them.
             return new StorageEvent(severity, eventType, drive.Id,
-                                    ((ssi_drive_type) drive.Type).ToString("D"),
-                                    ((ssi_drive_usage) drive.Usage).ToString("D"));
+                                    drive.Type.ToString("D"),
+                                    drive.Usage.ToString("D"));
         }
 
         private static StorageEvent CreateVolumeEvent(EventSeverity severity, EventType eventType, Volume volume)

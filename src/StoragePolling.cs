@@ -90,7 +90,7 @@ public class StoragePolling : IDisposable
                 if (e.NewItems is not null)
                     foreach (var newItem in e.NewItems)
                         if (newItem is not null)
-                            ControllerAddedEvent?.Invoke((Controller)((KeyValuePair<ushort, Controller>)newItem).Value);
+                            ControllerAddedEvent?.Invoke(((KeyValuePair<ushort, Controller>)newItem).Value);
                 break;
             // A replacement is reported as a removal of the old controller followed by an addition
             // of the new one, never as a single update.
@@ -98,18 +98,18 @@ public class StoragePolling : IDisposable
                 if (e.OldItems is not null)
                     foreach (var oldItem in e.OldItems)
                         if (oldItem is not null)
-                            ControllerRemovedEvent?.Invoke((Controller)((KeyValuePair<ushort, Controller>)oldItem).Value);
+                            ControllerRemovedEvent?.Invoke(((KeyValuePair<ushort, Controller>)oldItem).Value);
 
                 if (e.NewItems is not null)
                     foreach (var newItem in e.NewItems)
                         if (newItem is not null)
-                            ControllerAddedEvent?.Invoke((Controller)((KeyValuePair<ushort, Controller>)newItem).Value);
+                            ControllerAddedEvent?.Invoke(((KeyValuePair<ushort, Controller>)newItem).Value);
                 break;
             case NotifyCollectionChangedAction.Remove:
                 if (e.OldItems is not null)
                     foreach (var oldItem in e.OldItems)
                         if (oldItem is not null)
-                            ControllerRemovedEvent?.Invoke((Controller)((KeyValuePair<ushort, Controller>)oldItem).Value);
+                            ControllerRemovedEvent?.Invoke(((KeyValuePair<ushort, Controller>)oldItem).Value);
                 break;
             case NotifyCollectionChangedAction.Move:
                 break;
@@ -132,7 +132,7 @@ public class StoragePolling : IDisposable
                 if (e.NewItems is not null)
                     foreach (var newItem in e.NewItems)
                         if (newItem is not null)
-                            DriveAddedEvent?.Invoke((Drive)((KeyValuePair<Guid, Drive>)newItem).Value);
+                            DriveAddedEvent?.Invoke(((KeyValuePair<Guid, Drive>)newItem).Value);
                 break;
             // Replacing a drive raises DriveRemovedEvent for the old entry before DriveAddedEvent
             // for the new one.
@@ -140,17 +140,17 @@ public class StoragePolling : IDisposable
                 if (e.OldItems is not null)
                     foreach (var oldItem in e.OldItems)
                         if (oldItem is not null)
-                            DriveRemovedEvent?.Invoke((Drive)((KeyValuePair<Guid, Drive>)oldItem).Value);
+                            DriveRemovedEvent?.Invoke(((KeyValuePair<Guid, Drive>)oldItem).Value);
                 if (e.NewItems is not null)
                     foreach (var newItem in e.NewItems)
                         if (newItem is not null)
-                            DriveAddedEvent?.Invoke((Drive)((KeyValuePair<Guid, Drive>)newItem).Value);
+                            DriveAddedEvent?.Invoke(((KeyValuePair<Guid, Drive>)newItem).Value);
                 break;
             case NotifyCollectionChangedAction.Remove:
                 if (e.OldItems is not null)
                     foreach (var oldItem in e.OldItems)
                         if (oldItem is not null)
-                            DriveRemovedEvent?.Invoke((Drive)((KeyValuePair<Guid, Drive>)oldItem).Value);
+                            DriveRemovedEvent?.Invoke(((KeyValuePair<Guid, Drive>)oldItem).Value);
                 break;
             case NotifyCollectionChangedAction.Move:
                 break;
@@ -315,23 +315,23 @@ public class StoragePolling : IDisposable
                 if (e.NewItems is not null)
                     foreach (var newItem in e.NewItems)
                         if (newItem is not null)
-                            ArrayAddedEvent?.Invoke((Array)((KeyValuePair<Guid, Array>)newItem).Value);
+                            ArrayAddedEvent?.Invoke(((KeyValuePair<Guid, Array>)newItem).Value);
                 break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.OldItems is not null)
                     foreach (var oldItem in e.OldItems)
                         if (oldItem is not null)
-                            ArrayRemovedEvent?.Invoke((Array)((KeyValuePair<Guid, Array>)oldItem).Value);
+                            ArrayRemovedEvent?.Invoke(((KeyValuePair<Guid, Array>)oldItem).Value);
                 if (e.NewItems is not null)
                     foreach (var newItem in e.NewItems)
                         if (newItem is not null)
-                            ArrayAddedEvent?.Invoke((Array)((KeyValuePair<Guid, Array>)newItem).Value);
+                            ArrayAddedEvent?.Invoke(((KeyValuePair<Guid, Array>)newItem).Value);
                 break;
             case NotifyCollectionChangedAction.Remove:
                 if (e.OldItems is not null)
                     foreach (var oldItem in e.OldItems)
                         if (oldItem is not null)
-                            ArrayRemovedEvent?.Invoke((Array)((KeyValuePair<Guid, Array>)oldItem).Value);
+                            ArrayRemovedEvent?.Invoke(((KeyValuePair<Guid, Array>)oldItem).Value);
                 break;
             case NotifyCollectionChangedAction.Move:
                 break;
@@ -353,23 +353,23 @@ public class StoragePolling : IDisposable
                 if (e.NewItems is not null)
                     foreach (var newItem in e.NewItems)
                         if (newItem is not null)
-                            VolumeAddedEvent?.Invoke((Volume)((KeyValuePair<Guid, Volume>)newItem).Value);
+                            VolumeAddedEvent?.Invoke(((KeyValuePair<Guid, Volume>)newItem).Value);
                 break;
             case NotifyCollectionChangedAction.Replace:
                 if (e.OldItems is not null)
                     foreach (var oldItem in e.OldItems)
                         if (oldItem is not null)
-                            VolumeRemovedEvent?.Invoke((Volume)((KeyValuePair<Guid, Volume>)oldItem).Value);
+                            VolumeRemovedEvent?.Invoke(((KeyValuePair<Guid, Volume>)oldItem).Value);
                 if (e.NewItems is not null)
                     foreach (var newItem in e.NewItems)
                         if (newItem is not null)
-                            VolumeAddedEvent?.Invoke((Volume)((KeyValuePair<Guid, Volume>)newItem).Value);
+                            VolumeAddedEvent?.Invoke(((KeyValuePair<Guid, Volume>)newItem).Value);
                 break;
             case NotifyCollectionChangedAction.Remove:
                 if (e.OldItems is not null)
                     foreach (var oldItem in e.OldItems)
                         if (oldItem is not null)
-                            VolumeRemovedEvent?.Invoke((Volume)((KeyValuePair<Guid, Volume>)oldItem).Value);
+                            VolumeRemovedEvent?.Invoke(((KeyValuePair<Guid, Volume>)oldItem).Value);
                 break;
             case NotifyCollectionChangedAction.Move:
                 break;
