@@ -164,8 +164,7 @@ public class StoragePolling : IDisposable
         // Placeholder drives never produce a drive-added notification.
         if (!drive.IsPlaceholder)
         {
-            var ev = StorageEvent.CreateNewDriveAddedEvent(drive);
-            OnNewStorageEvent(ev);
+            OnNewStorageEvent(StorageEvent.CreateNewDriveAddedEvent(drive));
         }
     }
 
@@ -181,18 +180,15 @@ public class StoragePolling : IDisposable
             case ssi_drive_status.eDriveStatusFailed:
                 // A failed drive used for journaling gets its own failure event instead of the
                 // general drive failure event.
-                var ev = drive.Usage == ssi_drive_usage.eDriveUsageJournal
+                OnNewStorageEvent(drive.Usage == ssi_drive_usage.eDriveUsageJournal
                     ? StorageEvent.CreateJournalingDriveFailedEvent(drive)
-                    : StorageEvent.CreateDriveFailedEvent(drive);
-                OnNewStorageEvent(ev);
+                    : StorageEvent.CreateDriveFailedEvent(drive));
                 break;
             case ssi_drive_status.eDriveStatusSmart:
-                var ev1 = StorageEvent.CreateDriveSmartEvent(drive);
-                OnNewStorageEvent(ev1);
+                OnNewStorageEvent(StorageEvent.CreateDriveSmartEvent(drive));
                 break;
             case ssi_drive_status.eDriveStatusMissing:
-                var ev2 = StorageEvent.CreateDriveMissingEvent(drive);
-                OnNewStorageEvent(ev2);
+                OnNewStorageEvent(StorageEvent.CreateDriveMissingEvent(drive));
                 break;
             default:
                 // Every other status still raises an event, StorageEvent.Empty, so subscribers get
@@ -207,15 +203,13 @@ public class StoragePolling : IDisposable
         // Removing a placeholder drive raises no notification, matching the add path.
         if (!drive.IsPlaceholder)
         {
-            var ev = StorageEvent.CreateRemovedDriveEvent(drive);
-            OnNewStorageEvent(ev);
+            OnNewStorageEvent(StorageEvent.CreateRemovedDriveEvent(drive));
         }
     }
 
     public void VolumeAddedEventHandler(Volume volume)
     {
-        var ev = StorageEvent.CreateVolumeCreatedEvent(volume);
-        OnNewStorageEvent(ev);
+        OnNewStorageEvent(StorageEvent.CreateVolumeCreatedEvent(volume));
     }
 
     public void VolumePropertyChangedEventHandler(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -229,65 +223,53 @@ public class StoragePolling : IDisposable
         // ends in failure reports only the failure.
         if (volume.State == ssi_volume_state.eVolumeStateFailed)
         {
-            var ev = StorageEvent.CreateVolumeFailedEvent(volume);
-            OnNewStorageEvent(ev);
+            OnNewStorageEvent(StorageEvent.CreateVolumeFailedEvent(volume));
         }
         else if (volume.State == ssi_volume_state.eVolumeStateDegraded)
         {
-            var ev = StorageEvent.CreateVolumeDegradedEvent(volume);
-            OnNewStorageEvent(ev);
+            OnNewStorageEvent(StorageEvent.CreateVolumeDegradedEvent(volume));
         }
         else if (volume.State == ssi_volume_state.eVolumeStateInitializing)
         {
-            var ev = StorageEvent.CreateVolumeInitializationStartedEvent(volume);
-            OnNewStorageEvent(ev);
+            OnNewStorageEvent(StorageEvent.CreateVolumeInitializationStartedEvent(volume));
         }
         else if (volume.PreviousState == ssi_volume_state.eVolumeStateInitializing)
         {
-            var ev = StorageEvent.CreateVolumeInitializationCompleteEvent(volume);
-            OnNewStorageEvent(ev);
+            OnNewStorageEvent(StorageEvent.CreateVolumeInitializationCompleteEvent(volume));
         }
         else if (volume.State == ssi_volume_state.eVolumeStateRebuilding)
         {
-            var ev = StorageEvent.CreateVolumeRebuildStartedEvent(volume);
-            OnNewStorageEvent(ev);
+            OnNewStorageEvent(StorageEvent.CreateVolumeRebuildStartedEvent(volume));
         }
         else if (volume.PreviousState == ssi_volume_state.eVolumeStateRebuilding)
         {
-            var ev = StorageEvent.CreateVolumeRebuildCompleteEvent(volume);
-            OnNewStorageEvent(ev);
+            OnNewStorageEvent(StorageEvent.CreateVolumeRebuildCompleteEvent(volume));
         }
         else if (volume.State == ssi_volume_state.eVolumeStateVerifying)
         {
-            var ev = StorageEvent.CreateVolumeVerifyStartedEvent(volume);
-            OnNewStorageEvent(ev);
+            OnNewStorageEvent(StorageEvent.CreateVolumeVerifyStartedEvent(volume));
         }
         else if (volume.PreviousState == ssi_volume_state.eVolumeStateVerifying)
         {
-            var ev = StorageEvent.CreateVolumeVerifyCompletedEvent(volume);
-            OnNewStorageEvent(ev);
+            OnNewStorageEvent(StorageEvent.CreateVolumeVerifyCompletedEvent(volume));
         }
         else if (volume.State == ssi_volume_state.eVolumeStateVerifyingAndFixing)
         {
-            var ev = StorageEvent.CreateVolumeVerifyAndRepairStartedEvent(volume);
-            OnNewStorageEvent(ev);
+            OnNewStorageEvent(StorageEvent.CreateVolumeVerifyAndRepairStartedEvent(volume));
         }
         else if (volume.PreviousState == ssi_volume_state.eVolumeStateVerifyingAndFixing)
         {
-            var ev = StorageEvent.CreateVolumeVerifyAndRepairCompletedEvent(volume);
-            OnNewStorageEvent(ev);
+            OnNewStorageEvent(StorageEvent.CreateVolumeVerifyAndRepairCompletedEvent(volume));
         }
         else if (volume.State == ssi_volume_state.eVolumeStateMigrating)
         {
-            var ev = StorageEvent.CreateVolumeMigrationStartedEvent(volume);
-            OnNewStorageEvent(ev);
+            OnNewStorageEvent(StorageEvent.CreateVolumeMigrationStartedEvent(volume));
         }
         else
         {
             if (volume.PreviousState == ssi_volume_state.eVolumeStateMigrating)
             {
-                var ev = StorageEvent.CreateVolumeMigrationCompleteEvent(volume);
-                OnNewStorageEvent(ev);
+                OnNewStorageEvent(StorageEvent.CreateVolumeMigrationCompleteEvent(volume));
             }
             else
             {
@@ -298,8 +280,7 @@ public class StoragePolling : IDisposable
 
     public void VolumeRemovedEventHandler(Volume volume)
     {
-        var ev = StorageEvent.CreateVolumeDeletedEvent(volume);
-        OnNewStorageEvent(ev);
+        OnNewStorageEvent(StorageEvent.CreateVolumeDeletedEvent(volume));
     }
 
     /// <summary>

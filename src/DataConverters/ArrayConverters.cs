@@ -15,14 +15,14 @@ namespace IAStorCommon.DataConverters
         /// <param name="culture">An optional culture for converting the passed in drive's port</param>
         public static string GetDisplayFreeSize(ulong freeSize, CultureInfo culture = null)
         {
-            // The null-coalescing assignment also replaces the culture parameter, so the resource
+            // The null-coalescing assignment replaces the culture parameter, so the resource
             // lookup below and the number formatting both use the resolved culture instead of
             // null.
-            var nonNullableCulture = culture ??= CultureInfo.CurrentCulture;
+            culture ??= CultureInfo.CurrentCulture;
             // The size is rounded to two decimals in gibibytes before it is formatted, so
             // 1,610,612,736 bytes gives 1.5 and is shown as "1.50" with grouping digits, e.g.
             // "1,024.00" for 1 TiB.
-            return string.Format(nonNullableCulture, ResourceManagerUI.GetString("UT_1_0_54", culture),
+            return string.Format(culture, ResourceManagerUI.GetString("UT_1_0_54", culture),
                        ByteValueConverters.ConvertBytesToGibiBytesWithDetails(freeSize).ToString("#,##0.00", culture));
         }
 
@@ -35,8 +35,8 @@ namespace IAStorCommon.DataConverters
         {
             // This uses the same resource and the same "#,##0.00" pattern as the free size, so
             // free and total sizes of a volume always show the same precision.
-            var nonNullableCulture = culture ??= CultureInfo.CurrentCulture;
-            return string.Format(nonNullableCulture, ResourceManagerUI.GetString("UT_1_0_54", culture),
+            culture ??= CultureInfo.CurrentCulture;
+            return string.Format(culture, ResourceManagerUI.GetString("UT_1_0_54", culture),
                 ByteValueConverters.ConvertBytesToGibiBytesWithDetails(totalSize).ToString("#,##0.00", culture));
         }
 

@@ -341,8 +341,8 @@ namespace IAStorCommon.DataConverters
         {
             // The "0,0" pattern pads to at least two digits and adds group separators, so 512
             // shows as "512" and 4096 shows as "4,096" in en-US.
-            var nonNullableCulture = culture ??= CultureInfo.CurrentCulture;
-            return string.Format(nonNullableCulture, ResourceManagerUI.GetString("UT_9_5_66", culture),
+            culture ??= CultureInfo.CurrentCulture;
+            return string.Format(culture, ResourceManagerUI.GetString("UT_9_5_66", culture),
                                  blockSize.ToString("0,0", culture));
         }
 

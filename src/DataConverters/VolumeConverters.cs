@@ -283,7 +283,7 @@ public static class VolumeConverters
 
         // The plain states format their resource with no arguments. The progress states insert the
         // percentage as a grouped whole number.
-        string volumeStatus = volume.State switch
+        return volume.State switch
         {
             ssi_volume_state.SSI_VOLUME_STATE_NORMAL =>
                 string.Format(culture, ResourceManagerUI.GetString("UT_1_0_65", culture)),
@@ -305,8 +305,6 @@ public static class VolumeConverters
               => string.Format(culture, ResourceManagerUI.GetString("UT_1_0_72", culture), rebuildPercentage.ToString("N0", culture)),
             _ => L10N.IAStorUI.UT_1_0_58, // UNKNOWN.
         };
-
-        return volumeStatus;
     }
 
     /// <summary>
