@@ -144,15 +144,15 @@ namespace IAStorCommon
             string filePath = GetFilePath();
             // With a null event the key stays empty, so it can only match an event node with no
             // text.
-            string text = string.Empty;
+            string key = string.Empty;
 
             if (@event != null)
             {
-                string text2 = @event.Data.Aggregate(string.Empty, (string current, string data) => current + data);
+                string joinedData = @event.Data.Aggregate(string.Empty, (string current, string data) => current + data);
                 // The key has to equal a node's InnerText, which joins the text of its child
                 // elements in serialized order. The parts must therefore stay in the order
                 // StorageEvent writes them.
-                text = $"{@event.Severity.GetHashCode()}{@event.Type.GetHashCode()}{XmlConvert.ToString(@event.TimeOccurred, XmlDateTimeSerializationMode.Local)}{@event.Id}{text2}";
+                key = $"{@event.Severity.GetHashCode()}{@event.Type.GetHashCode()}{XmlConvert.ToString(@event.TimeOccurred, XmlDateTimeSerializationMode.Local)}{@event.Id}{joinedData}";
             }
 
             try
@@ -178,7 +178,7 @@ namespace IAStorCommon
                 {
                     for (int i = 0; i < xmlNodeList.Count; i++)
                     {
-                        if ((xmlNodeList[i] == null) || (xmlNodeList[i]?.InnerText != text))
+                        if ((xmlNodeList[i] == null) || (xmlNodeList[i]?.InnerText != key))
                         {
                             continue;
                         }

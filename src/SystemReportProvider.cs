@@ -36,7 +36,7 @@ namespace IAStorCommon
             }
 
             // Create an array of Tasks
-            Task<StringBuilder>[] wmiTasks = new Task<StringBuilder>[]
+            Task<StringBuilder>[] sectionTasks = new Task<StringBuilder>[]
             {
                 GetSystemInformationAsync(currentCulture, insertHeader),
                 GetSoftwareInformationAsync(currentCulture, insertHeader),
@@ -44,26 +44,26 @@ namespace IAStorCommon
             };
 
             // Run all Tasks concurrently
-            StringBuilder[] collections = await Task.WhenAll(wmiTasks).ConfigureAwait(false);
+            StringBuilder[] sections = await Task.WhenAll(sectionTasks).ConfigureAwait(false);
 
             // The overall report title goes only on the first section, ahead of that section's own
             // header, so the joined sections read as one report.
             if (insertHeader)
             {
-                collections[0].Insert(0, ResourceManagerUI.GetString("UT_1_0_30", currentCulture) + "\n\n");
+                sections[0].Insert(0, ResourceManagerUI.GetString("UT_1_0_30", currentCulture) + "\n\n");
             }
 
             // Each section is built with AppendLine, so it ends with a newline. Dropping it lets
             // callers join sections without a doubled break. Empty sections, such as hardware when
             // there are no controllers, are left alone.
-            foreach (StringBuilder collection in collections)
+            foreach (StringBuilder section in sections)
             {
-                if (collection.Length > 0)
+                if (section.Length > 0)
                 {
-                    collection.Remove(collection.Length - Environment.NewLine.Length, Environment.NewLine.Length);
+                    section.Remove(section.Length - Environment.NewLine.Length, Environment.NewLine.Length);
                 }
             }
-            return collections;
+            return sections;
         }
 
         /// <summary>
@@ -475,7 +475,7 @@ namespace IAStorCommon
         private StringBuilder GetVolumeInformation(CultureInfo currentCulture)
         {
             StringBuilder volumeInfo = new();
-            foreach (SSI_Managed.Controller controller in management.Controllers.Values.OrderByDescending(controllerViewModel => controllerViewModel.DeviceId))
+            foreach (SSI_Managed.Controller controller in management.Controllers.Values.OrderByDescending(controller => controller.DeviceId))
             {
                 foreach(SSI_Managed.Volume volume in controller.GetControllerMemberVolumes(management).OrderBy(volume => volume.Name))
                 {

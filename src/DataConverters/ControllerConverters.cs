@@ -11,15 +11,15 @@ namespace IAStorCommon.DataConverters
     public static class ControllerConverters
     {
         /// <summary>
-        /// Friendly name obtained nugetController's unique hexadecimal representing the siliconver of PCH the array controller is part of.
+        /// Friendly name obtained from the controller's unique hexadecimal representing the silicon of the PCH the array controller is part of.
         /// </summary>
-        /// <param name="controller">An instance representing the nugetController</param>
+        /// <param name="controller">An instance representing the controller</param>
         /// <param name="culture">An optional culture for converting the passed in controller</param>
         public static string ControllerDeviceIdToFriendlyName(this Controller controller, CultureInfo culture = null)
             => ControllerDeviceIdToFriendlyName(controller.DeviceId, culture);
 
         /// <summary>
-        /// Friendly name obtained nugetController's unique hexadecimal representing the siliconver of PCH the array controller is part of.
+        /// Friendly name obtained from the controller's unique hexadecimal representing the silicon of the PCH the array controller is part of.
         /// </summary>
         /// <param name="management">The library handling communication with DAL (datalayer), where several lookup tables exist.</param>
         /// <param name="drive">This drive receives the identifier of the controller.</param>
@@ -28,9 +28,9 @@ namespace IAStorCommon.DataConverters
             => ControllerDeviceIdToFriendlyName(management.ControllerGuidToDeviceId[drive.ControllerId], culture);
 
         /// <summary>
-        /// Friendly name obtained nugetController's unique hexadecimal representing the siliconver of PCH the array controller is part of.
+        /// Friendly name obtained from the controller's unique hexadecimal representing the silicon of the PCH the array controller is part of.
         /// </summary>
-        /// <param name="deviceId">The unique hexadecimal representing the siliconver of PCH the array controller is part of.</param>
+        /// <param name="deviceId">The unique hexadecimal representing the silicon of the PCH the array controller is part of.</param>
         /// <param name="culture">An optional culture for converting the passed in controller</param>
         public static string ControllerDeviceIdToFriendlyName(ushort deviceId, CultureInfo culture = null)
             => SupportedControllers.ContainsKey(deviceId)
@@ -38,9 +38,9 @@ namespace IAStorCommon.DataConverters
                 : ResourceManagerUI.GetString("UT_1_0_58", culture);
 
         /// <summary>
-        /// The unique, 4-byte hexadecimal representing the siliconver of PCH the array controller is part of.
+        /// The unique, 4-byte hexadecimal representing the silicon of the PCH the array controller is part of.
         /// </summary>
-        /// <param name="controller">An instance representing the nugetController</param>
+        /// <param name="controller">An instance representing the controller</param>
         /// <param name="culture">An optional culture for converting the passed in controller</param>
         public static string GetControllerDeviceIdDisplay(this Controller controller, CultureInfo culture = null)
             => string.Format(culture ?? CultureInfo.CurrentCulture, "{0:X}", controller.DeviceId);
@@ -48,7 +48,7 @@ namespace IAStorCommon.DataConverters
         /// <summary>
         /// The unique hexadecimal representing the hardware revision of the controller.
         /// </summary>
-        /// <param name="controller">An instance representing the nugetController</param>
+        /// <param name="controller">An instance representing the controller</param>
         /// <param name="culture">An optional culture for converting the passed in controller</param>
         public static string GetControllerHardwareRevisionDisplay(this Controller controller, CultureInfo culture = null)
             => controller.HardwareRevision.ToString(culture ?? CultureInfo.CurrentCulture);
@@ -56,7 +56,7 @@ namespace IAStorCommon.DataConverters
         /// <summary>
         /// The hardware SKU mode of the controller.
         /// </summary>
-        /// <param name="controller">An instance representing the nugetController</param>
+        /// <param name="controller">An instance representing the controller</param>
         /// <param name="culture">An optional culture for converting the passed in controller</param>
         public static string GetControllerHardwareSkuModeDisplay(this Controller controller, CultureInfo culture = null)
         {
@@ -95,7 +95,7 @@ namespace IAStorCommon.DataConverters
         /// <summary>
         /// Whether or not RAID on Chip functionality is offered.
         /// </summary>
-        /// <param name="controller">An instance representing the nugetController</param>
+        /// <param name="controller">An instance representing the controller</param>
         /// <param name="culture">An optional culture for converting the passed in controller</param>
         public static string GetControllerRohiDisplay(this Controller controller, CultureInfo culture = null)
             => controller.RohiEnabled ? ResourceManagerUI.GetString("UT_1_0_99", culture) : ResourceManagerUI.GetString("UT_3_0_38", culture);
@@ -103,7 +103,7 @@ namespace IAStorCommon.DataConverters
         /// <summary>
         /// Type of Interface of the Array Controller
         /// </summary>
-        /// <param name="controller">An instance representing the nugetController</param>
+        /// <param name="controller">An instance representing the controller</param>
         /// <param name="culture">An optional culture for converting the passed in controller</param>
         public static string GetControllerTypeDisplay(this Controller controller, CultureInfo culture = null)
         {
@@ -122,7 +122,7 @@ namespace IAStorCommon.DataConverters
         /// <summary>
         /// The unique, 4-byte hexadecimal representing the PCI Vendor ID assigned to the array controller.
         /// </summary>
-        /// <param name="controller">An instance representing the nugetController</param>
+        /// <param name="controller">An instance representing the controller</param>
         /// <param name="culture">An optional culture for converting the passed in controller</param>
         public static string GetControllerVendorIdDisplay(this Controller controller, CultureInfo culture = null)
             => string.Format(culture ?? CultureInfo.CurrentCulture, "{0:X}", controller.VendorId);
