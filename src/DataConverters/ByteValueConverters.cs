@@ -10,13 +10,13 @@ namespace IAStorCommon.DataConverters
         /// </summary>
         /// <param name="bytes"></param>
         public static double ConvertBytesToGibiBytesWithDetails(ulong bytes)
-            => Math.Round(bytes / Math.Pow(1024, 3), 2, MidpointRounding.AwayFromZero);
+            => Math.Round(bytes / (double)Constants.OneGigabyte, 2, MidpointRounding.AwayFromZero);
 
         /// <summary>
         /// Provides the converted number from bytes to Mebibytes rounded to 2 decimal places.
         /// </summary>
         /// <param name="bytes"></param>
         public static ulong ConvertBytesToMebiBytes(ulong bytes)
-            => checked((ulong)Math.Round(bytes / Math.Pow(1024, 2), 2, MidpointRounding.AwayFromZero));
+            => checked((ulong)Math.Round(bytes / Constants.Megabyte, 2, MidpointRounding.AwayFromZero));
     }
 }
