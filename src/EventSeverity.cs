@@ -1,7 +1,5 @@
 namespace IAStorCommon;
 
-using System.Diagnostics.CodeAnalysis;
-
 /// <summary>
 /// Severity levels for IAStor events.
 /// </summary>

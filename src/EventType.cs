@@ -1,7 +1,5 @@
 namespace IAStorCommon;
 
-using System.Diagnostics.CodeAnalysis;
-
 /// <summary>
 /// Defines system event types.
 /// </summary>

@@ -1,7 +1,5 @@
 namespace IAStorCommon;
 
-using System.Diagnostics.CodeAnalysis;
-
 /// <summary>
 /// The IASIW system state.
 /// </summary>

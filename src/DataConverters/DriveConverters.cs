@@ -1,4 +1,3 @@
-using static Components.SupportedHardware;
 using L10N.CultureSupport;
 using SSI_Managed;
 using System.Globalization;

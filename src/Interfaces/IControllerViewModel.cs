@@ -1,7 +1,5 @@
 namespace IAStorCommon.Interfaces;
 
-using System.Diagnostics.CodeAnalysis;
-
 /// <summary>
 /// An interface for binding SSI_Managed.Controller instances to.
 /// </summary>

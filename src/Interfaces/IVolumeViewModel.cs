@@ -1,7 +1,5 @@
 namespace IAStorCommon.Interfaces;
 
-using System.Diagnostics.CodeAnalysis;
-
 /// <summary>
 /// An interface for exposing the view model used to bind SSI_Managed.Volume Volume instances to.
 /// </summary>
